@@ -14,6 +14,11 @@ namespace SeldaLix
     {
         static object syncRoot = new object();
 
+        /// <summary>
+        /// Where the events collector's service answers.
+        /// </summary>
+        public static string CollectorAddress { get; set; } = "http://events.example/Services/DemoEventsCollector.asmx";
+
         public static bool DisableAnonymousFeedback
         {
             get;
@@ -39,7 +44,7 @@ namespace SeldaLix
             {
                 try
                 {
-                    var dClient = new DemoEventsCollectorSoapClient(new BasicHttpBinding(), new EndpointAddress("http://events.example/Services/DemoEventsCollector.asmx"));
+                    var dClient = new DemoEventsCollectorSoapClient(new BasicHttpBinding(), new EndpointAddress(CollectorAddress));
                     // An error reported on completion disables feedback just as a thrown exception
                     // does.
                     dClient.InsertEventCompleted += (s, e) =>

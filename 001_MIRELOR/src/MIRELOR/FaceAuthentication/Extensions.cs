@@ -12,7 +12,7 @@ namespace MIRELOR.FaceAuthentication
             byte g = (byte)(x >> 8);
             byte r = (byte)(x >> 16);
 
-            return Color.FromArgb(255, b, g, r);
+            return Color.FromArgb(255, r, g, b);
         }
 
         /// <summary>

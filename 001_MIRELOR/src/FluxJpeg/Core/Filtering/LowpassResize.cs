@@ -1,10 +1,8 @@
 using System;
 
 using System.Windows;
-using FluxJpeg.Core.DCT;
 using FluxJpeg.Core.Decoder;
 using FluxJpeg.Core;
-using FluxJpeg.Core.Encoder;
 using FluxJpeg.Core.Filtering;
 
 

@@ -46,6 +46,7 @@ namespace System.Windows.Media
             var bitmap = new WriteableBitmap(int.Parse(header[1]), int.Parse(header[2]));
             for (int i = 0; i < bitmap.Pixels.Length; i++)
             {
+                // A PGM's one grey value stands for red, green and blue alike.
                 int p = at + 1 + i * channels;
                 int r = file[p], g = file[p + channels / 3], b = file[p + 2 * (channels / 3)];
                 bitmap.Pixels[i] = unchecked((int)0xff000000) | r << 16 | g << 8 | b;

@@ -134,13 +134,17 @@ namespace SeldaLix.Tests
             classifier.stages.Add(stage);
             Assert.Equal(5, stage.MaxThreshold);
             Assert.Equal(2, stage.DetectObject(region));
-            Assert.Equal(2, stage.DetectObject(image, 0, 0, 23, 23));
+            Assert.Equal(2, stage.DetectObject(image, 0, 0, 24, 24));
+            // The contrast is normalised by the deviation of the region itself.
+            var middleLeftMinusRight = new HaarFeature(HaarFeatureType.TwoRectangularVertical, 6, 0, 12, 12, 24, 24);
+            Assert.Equal(-1, middleLeftMinusRight.Evaluate(image, 6, 0, 12, 12), 5);
             Assert.True(classifier.DetectObject(region));
             stage.Threshold = 2.5;
             Assert.False(classifier.DetectObject(region));
 
             var xml = region.SaveToXml();
             Assert.Equal(new[] { "0", "0", "24", "24", image.databaseId.ToString() }, new[] { "x", "y", "w", "h", "id" }.Select(name => (string)xml.Attribute(name)));
+            Assert.Equal("", (string)new ImageRegion(small, 0, 0, 2, 2).SaveToXml().Attribute("originalFileName"));
         }
 
         [Fact]

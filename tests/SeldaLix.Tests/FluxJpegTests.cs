@@ -56,6 +56,7 @@ namespace SeldaLix.Tests
             Assert.Equal(2, reader.Read(rest, 0, 2));
             Assert.Equal(new byte[] { 2, 3 }, rest);
             Assert.Throws<EndOfStreamException>(() => reader.ReadByte());
+            Assert.Throws<EndOfStreamException>(() => new FluxJpeg.Core.IO.BinaryReader(new byte[] { 0x12 }).ReadShort());
         }
     }
 }

@@ -51,10 +51,13 @@ namespace SeldaLix
                     {
                         if (e.Error != null)
                         {
+                            dClient.Abort();
                             HandleException(e.Error);
                             lock (syncRoot)
                                 DisableAnonymousFeedback = true;
                         }
+                        else
+                            dClient.CloseAsync();
                     };
                     dClient.InsertEventAsync(new DemoEvent {Id = Guid.NewGuid(), SessionId = SnapshotCollectorClient.sessionId, EventType = eventType, EventData = eventTypeData, DemoType = "FaceDetection", EventTime = DateTime.UtcNow }, null);
                 }

@@ -46,7 +46,8 @@ namespace FluxJpeg.Core.IO
         /// </summary>
         public ushort ReadShort()
         {
-            _stream.Read(_buffer, 0, 2);
+            _buffer[0] = ReadByte();
+            _buffer[1] = ReadByte();
             return (ushort)((_buffer[0] << 8) | (_buffer[1] & 0xFF));
         }
 

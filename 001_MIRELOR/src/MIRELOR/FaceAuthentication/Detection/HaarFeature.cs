@@ -146,11 +146,11 @@ namespace MIRELOR.FaceAuthentication.Detection
                     if (tempW < 2) tempW = 2;
 
                     // проверка на выход правой границы за пределы прямоугольника
-                    if (tempX1 + tempW >= image.width)
-                        tempX1 = image.width - tempW - 1;
+                    if (tempX1 + tempW > image.width)
+                        tempX1 = image.width - tempW;
 
-                    if (tempY1 + tempH >= image.height)
-                        tempY1 = image.height - tempH - 1;
+                    if (tempY1 + tempH > image.height)
+                        tempY1 = image.height - tempH;
 
 
                     if (tempY1 != 0)
@@ -188,11 +188,11 @@ namespace MIRELOR.FaceAuthentication.Detection
                     tempH -= tempH % 2;
                     if (tempH < 2) tempH = 2;
                     // проверка на выход нижней границы за пределы прямоугольника
-                    if (tempX1 + tempW >= image.width)
-                        tempX1 = image.width - tempW - 1;
+                    if (tempX1 + tempW > image.width)
+                        tempX1 = image.width - tempW;
 
-                    if (tempY1 + tempH >= image.height)
-                        tempY1 = image.height - tempH - 1;
+                    if (tempY1 + tempH > image.height)
+                        tempY1 = image.height - tempH;
 
                     if (tempX1 != 0)
                     {
@@ -227,11 +227,11 @@ namespace MIRELOR.FaceAuthentication.Detection
                     if (tempW < 3) tempW = 3;
 
                     // проверка на выход правой границы за пределы прямоугольника
-                    if (tempX1 + tempW >= image.width)
-                        tempX1 = image.width - tempW - 1;
+                    if (tempX1 + tempW > image.width)
+                        tempX1 = image.width - tempW;
 
-                    if (tempY1 + tempH >= image.height)
-                        tempY1 = image.height - tempH - 1;
+                    if (tempY1 + tempH > image.height)
+                        tempY1 = image.height - tempH;
 
                     if (tempX1 != 0)
                     {
@@ -271,11 +271,11 @@ namespace MIRELOR.FaceAuthentication.Detection
                     if (tempH < 3) tempH = 3;
 
                     // проверка на выход нижней границы за пределы прямоугольника
-                    if (tempX1 + tempW >= image.width)
-                        tempX1 = image.width - tempW - 1;
+                    if (tempX1 + tempW > image.width)
+                        tempX1 = image.width - tempW;
 
-                    if (tempY1 + tempH >= image.height)
-                        tempY1 = image.height - tempH - 1;
+                    if (tempY1 + tempH > image.height)
+                        tempY1 = image.height - tempH;
 
                     if (tempX1 != 0)
                     {
@@ -316,11 +316,11 @@ namespace MIRELOR.FaceAuthentication.Detection
                     if (tempH < 2) tempH = 2;
 
                     // проверка на выход правой границы за пределы прямоугольника
-                    if (tempX1 + tempW >= image.width)
-                        tempX1 = image.width - tempW - 1;
+                    if (tempX1 + tempW > image.width)
+                        tempX1 = image.width - tempW;
 
-                    if (tempY1 + tempH >= image.height)
-                        tempY1 = image.height - tempH - 1;
+                    if (tempY1 + tempH > image.height)
+                        tempY1 = image.height - tempH;
 
                     if (tempX1 != 0)
                     {
@@ -360,10 +360,10 @@ namespace MIRELOR.FaceAuthentication.Detection
                 // определеляем средние по интегральному изображению и интегральному изображению квадратов 
                 // на данной подобласти
                 // средние используются для вычисления дисперсии
-                double sum1 =image.integralData[offsetY + regionH, offsetX + regionW] +image.integralData[offsetY, offsetX]-image.integralData[offsetY, offsetX + regionW] -image.integralData[offsetY + regionH, offsetX];
+                double sum1 =image.integralData[offsetY + regionH - 1, offsetX + regionW - 1] + (offsetY != 0 && offsetX != 0 ? image.integralData[offsetY - 1, offsetX - 1] : 0) - (offsetY != 0 ? image.integralData[offsetY - 1, offsetX + regionW - 1] : 0) - (offsetX != 0 ? image.integralData[offsetY + regionH - 1, offsetX - 1] : 0);
                 double average1 = sum1 / (regionW * regionH);
 
-                double sum2 = image.integralSquareData[offsetY + regionH, offsetX + regionW] +image.integralSquareData[offsetY, offsetX] -image.integralSquareData[offsetY, offsetX + regionW] -image.integralSquareData[offsetY + regionH, offsetX];
+                double sum2 = image.integralSquareData[offsetY + regionH - 1, offsetX + regionW - 1] + (offsetY != 0 && offsetX != 0 ? image.integralSquareData[offsetY - 1, offsetX - 1] : 0) - (offsetY != 0 ? image.integralSquareData[offsetY - 1, offsetX + regionW - 1] : 0) - (offsetX != 0 ? image.integralSquareData[offsetY + regionH - 1, offsetX - 1] : 0);
                 double average2 = sum2 / (regionW * regionH);
 
                 // вычисляем квадратный корень из дисперсии

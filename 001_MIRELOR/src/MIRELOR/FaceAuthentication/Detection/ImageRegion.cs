@@ -149,8 +149,8 @@ namespace MIRELOR.FaceAuthentication.Detection
                 new XAttribute("weight", this.weight),
                 new XAttribute("id", this.imageDatabaseId),
                 new XAttribute("mirrored", this.imageMirrored),
-                new XAttribute("originalFileName", this.imageOriginalFileName),
-                new XAttribute("personId", this.imagePersonId));
+                new XAttribute("originalFileName", this.imageOriginalFileName ?? ""),
+                new XAttribute("personId", this.imagePersonId ?? ""));
         }
 
 

@@ -148,8 +148,8 @@ namespace MIRELOR.FaceAuthentication.Detection
         public double DetectObject(ImageRegion image)
         {
             // Score is the sum of alphas of the weak classifiers that pass. Multiplying both sides
-            // by polarity turns a polarity of -1 into a "feature < threshold" test. A value equal
-            // to the threshold never passes.
+            // by polarity turns a polarity of -1 into a "feature <= threshold" test. A value equal
+            // to the threshold passes, as in WeakHaarClassifier.Evaluate.
             double alpha = 0;
 
             foreach (var classifier in this.weakClassifiers)
@@ -158,9 +158,9 @@ namespace MIRELOR.FaceAuthentication.Detection
 
                 tfs1 = classifier.feature.Evaluate(image);
 
-                // With polarity 1 and threshold 0.5, a feature value of 0.7 adds alpha, while 0.5
-                // does not.
-                if (classifier.polarity * tfs1 > classifier.polarity * classifier.threshold)
+                // With polarity 1 and threshold 0.5, a feature value of 0.5 or 0.7 adds alpha, while
+                // 0.4 does not.
+                if (classifier.polarity * tfs1 >= classifier.polarity * classifier.threshold)
                 {
                     alpha += classifier.alpha;
                 }
@@ -186,7 +186,7 @@ namespace MIRELOR.FaceAuthentication.Detection
 
                 tfs1 = classifier.feature.Evaluate(image,x,y,w,h);
 
-                if (classifier.polarity * tfs1 > classifier.polarity * classifier.threshold)
+                if (classifier.polarity * tfs1 >= classifier.polarity * classifier.threshold)
                 {
                     alpha += classifier.alpha;
                 }

@@ -136,14 +136,14 @@ namespace MIRELOR.FaceAuthentication.Detection
                     if (W < 2)
                         W = 2;
 
-                    // When the scaled rectangle would reach the last column, it is shifted left
+                    // When the scaled rectangle would run past the last column, it is shifted left
                     // instead of being shrunk. This keeps W, and so the divisor at the end,
                     // unchanged.
-                    if (X + W >= image.width)
-                        X = image.width - W - 1;
+                    if (X + W > image.width)
+                        X = image.width - W;
 
-                    if (Y + H >= image.height)
-                        Y = image.height - H - 1;
+                    if (Y + H > image.height)
+                        Y = image.height - H;
 
                     // Integral values above row 0 or left of column 0 stand for an empty sum. The
                     // zero they were initialised with is used in place of an out-of-range index.
@@ -178,11 +178,11 @@ namespace MIRELOR.FaceAuthentication.Detection
                     if (H < 2)
                         H = 2;
 
-                    if (X + W >= image.width)
-                        X = image.width - W - 1;
+                    if (X + W > image.width)
+                        X = image.width - W;
 
-                    if (Y + H >= image.height)
-                        Y = image.height - H - 1;
+                    if (Y + H > image.height)
+                        Y = image.height - H;
 
                     if (X != 0)
                     {
@@ -214,11 +214,11 @@ namespace MIRELOR.FaceAuthentication.Detection
                     if (W < 3)
                         W = 3;
 
-                    if (X + W >= image.width)
-                        X = image.width - W - 1;
+                    if (X + W > image.width)
+                        X = image.width - W;
 
-                    if (Y + H >= image.height)
-                        Y = image.height - H - 1;
+                    if (Y + H > image.height)
+                        Y = image.height - H;
 
                     if (X != 0)
                     {
@@ -253,11 +253,11 @@ namespace MIRELOR.FaceAuthentication.Detection
                     if (H < 3)
                         H = 3;
 
-                    if (X + W >= image.width)
-                        X = image.width - W - 1;
+                    if (X + W > image.width)
+                        X = image.width - W;
 
-                    if (Y + H >= image.height)
-                        Y = image.height - H - 1;
+                    if (Y + H > image.height)
+                        Y = image.height - H;
 
                     if (X != 0)
                     {
@@ -294,11 +294,11 @@ namespace MIRELOR.FaceAuthentication.Detection
                     if (H < 2)
                         H = 2;
 
-                    if (X + W >= image.width)
-                        X = image.width - W - 1;
+                    if (X + W > image.width)
+                        X = image.width - W;
 
-                    if (Y + H >= image.height)
-                        Y = image.height - H - 1;
+                    if (Y + H > image.height)
+                        Y = image.height - H;
 
                     if (X != 0)
                     {
@@ -336,12 +336,12 @@ namespace MIRELOR.FaceAuthentication.Detection
                 // Dividing by the area turns the difference into a per-pixel mean, so features of
                 // different sizes are comparable.
                 result /= (W * H);
-                // Region pixel sum from the four corners. It reads one row and one column past the
-                // region, so offset+size must be less than the image size.
-                double regionSummpPixels = (image.integralData[offsetY + regionH, offsetX + regionW] + image.integralData[offsetY, offsetX]) - image.integralData[offsetY, offsetX + regionW] - image.integralData[offsetY + regionH, offsetX];
+                // Region pixel sum from the four corners; a corner above row 0 or left of column 0
+                // stands for an empty sum, as in the feature sums.
+                double regionSummpPixels = (image.integralData[offsetY + regionH - 1, offsetX + regionW - 1] + (offsetY != 0 && offsetX != 0 ? image.integralData[offsetY - 1, offsetX - 1] : 0)) - (offsetY != 0 ? image.integralData[offsetY - 1, offsetX + regionW - 1] : 0) - (offsetX != 0 ? image.integralData[offsetY + regionH - 1, offsetX - 1] : 0);
                 double sumImaregionRegion = regionSummpPixels / (regionW * regionH);
 
-                double regionSumSquared = (image.integralSquareData[offsetY + regionH, offsetX + regionW] + image.integralSquareData[offsetY, offsetX]) - image.integralSquareData[offsetY, offsetX + regionW] - image.integralSquareData[offsetY + regionH, offsetX];
+                double regionSumSquared = (image.integralSquareData[offsetY + regionH - 1, offsetX + regionW - 1] + (offsetY != 0 && offsetX != 0 ? image.integralSquareData[offsetY - 1, offsetX - 1] : 0)) - (offsetY != 0 ? image.integralSquareData[offsetY - 1, offsetX + regionW - 1] : 0) - (offsetX != 0 ? image.integralSquareData[offsetY + regionH - 1, offsetX - 1] : 0);
 
                 // The standard deviation is sqrt(E[p²] − E[p]²). It normalises the result against
                 // contrast.

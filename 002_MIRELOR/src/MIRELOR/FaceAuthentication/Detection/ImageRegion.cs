@@ -48,8 +48,8 @@ namespace MIRELOR.FaceAuthentication.Detection
                 new XAttribute("weight", weight),
                 new XAttribute("id", image.databaseId),
                 new XAttribute("mirrored", image.mirrored),
-                new XAttribute("originalFileName", image.originalFileName),
-                new XAttribute("personId", image.personId)
+                new XAttribute("originalFileName", image.originalFileName ?? ""),
+                new XAttribute("personId", image.personId ?? "")
                 );
         }
         #endregion

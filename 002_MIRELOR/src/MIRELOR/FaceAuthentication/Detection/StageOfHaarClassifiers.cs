@@ -121,7 +121,7 @@ namespace MIRELOR.FaceAuthentication.Detection
 
         /// <summary>
         /// Score = the sum of alphas of the weak classifiers that fire. Polarity ±1 flips the
-        /// comparison. For example, polarity −1 fires when the value is below the threshold.
+        /// comparison. For example, polarity −1 fires when the value is at most the threshold.
         /// </summary>
         public double DetectObject(IntegralImage image, int x, int y, int w, int h)
         {
@@ -131,7 +131,7 @@ namespace MIRELOR.FaceAuthentication.Detection
             foreach (WeakHaarClassifier weakClassifier in weakClassifiers)
             {
                 classifierVal = weakClassifier.feature.Evaluate(new ImageRegion(image, x, y, w, h));
-                if (weakClassifier.polarity * classifierVal > weakClassifier.polarity * weakClassifier.threshold)
+                if (weakClassifier.polarity * classifierVal >= weakClassifier.polarity * weakClassifier.threshold)
                     stageVal += weakClassifier.alpha;
             }
 

@@ -159,9 +159,9 @@ namespace SeldaLix
                 // of 640 shown 800 wide gives a left margin of 400.
                 double leftPercentageOfFaceRectScope = faceRectangle.X / CaptureVideoWidth;
                 double widthPercentageOfFaceRectScope = faceRectangle.Width / CaptureVideoWidth;
-                double tropPercentageOfFaceRectScope = faceRectangle.Y / CaptureVideoHeight;
+                double topPercentageOfFaceRectScope = faceRectangle.Y / CaptureVideoHeight;
                 double heightPercentageOfFaceRectScope = faceRectangle.Height / CaptureVideoHeight;
-                faceBorder.Margin = new Thickness(leftPercentageOfFaceRectScope * webcamDisplayRectangle.ActualWidth, tropPercentageOfFaceRectScope * webcamDisplayRectangle.ActualHeight, 0, 0);
+                faceBorder.Margin = new Thickness(leftPercentageOfFaceRectScope * webcamDisplayRectangle.ActualWidth, topPercentageOfFaceRectScope * webcamDisplayRectangle.ActualHeight, 0, 0);
                 faceBorder.Width = widthPercentageOfFaceRectScope * webcamDisplayRectangle.ActualWidth;
                 faceBorder.Height = heightPercentageOfFaceRectScope * webcamDisplayRectangle.ActualHeight;
 

@@ -45,7 +45,7 @@ namespace MIRELOR.FaceAuthentication.Detection
             }
             // The explicit double casts throw when an attribute is missing, so all three are
             // required; values are parsed in XML number format, independent of culture.
-            var fasdSettings = new FaceAndFeaturePointsDetectionSettings(HaarClassifier.LoadFromXml2(faceClassifierElement)) 
+            var settings = new FaceAndFeaturePointsDetectionSettings(HaarClassifier.LoadFromXml2(faceClassifierElement)) 
             { 
                 minFaceSize = (double)faceAndFeaturePointsDetectionSettingsElement.Attribute("minFaceSize"), 
                 scaleIncrement = (double)faceAndFeaturePointsDetectionSettingsElement.Attribute("scaleIncrement"),
@@ -56,11 +56,11 @@ namespace MIRELOR.FaceAuthentication.Detection
                 // Case-insensitive. An unknown name throws, and a second element for the same type
                 // throws on Add.
                 var detectionObjectType = (DetectionObjectType)Enum.Parse(typeof(DetectionObjectType), (string)ftElement.Attribute("detectionObjectType"), true);
-                fasdSettings.featurePointsClassifiers.Add(
+                settings.featurePointsClassifiers.Add(
                     detectionObjectType,
                     HaarClassifier.LoadFromXml2(ftElement));                
             }
-            return fasdSettings;
+            return settings;
         }
 
         /// <summary>

@@ -154,13 +154,13 @@ namespace MIRELOR.FaceAuthentication.Detection
 
             foreach (var classifier in this.weakClassifiers)
             {
-                double tfs1;
+                double featureValue;
 
-                tfs1 = classifier.feature.Evaluate(image);
+                featureValue = classifier.feature.Evaluate(image);
 
                 // With polarity 1 and threshold 0.5, a feature value of 0.5 or 0.7 adds alpha, while
                 // 0.4 does not.
-                if (classifier.polarity * tfs1 >= classifier.polarity * classifier.threshold)
+                if (classifier.polarity * featureValue >= classifier.polarity * classifier.threshold)
                 {
                     alpha += classifier.alpha;
                 }
@@ -182,11 +182,11 @@ namespace MIRELOR.FaceAuthentication.Detection
 
             foreach (var classifier in this.weakClassifiers)
             {
-                double tfs1;
+                double featureValue;
 
-                tfs1 = classifier.feature.Evaluate(image,x,y,w,h);
+                featureValue = classifier.feature.Evaluate(image,x,y,w,h);
 
-                if (classifier.polarity * tfs1 >= classifier.polarity * classifier.threshold)
+                if (classifier.polarity * featureValue >= classifier.polarity * classifier.threshold)
                 {
                     alpha += classifier.alpha;
                 }

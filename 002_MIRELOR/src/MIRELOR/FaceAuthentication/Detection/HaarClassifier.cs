@@ -99,7 +99,7 @@ namespace MIRELOR.FaceAuthentication.Detection
 
         #endregion
 
-        #region dings
+        #region detection
 
         public int PatternSize
         {

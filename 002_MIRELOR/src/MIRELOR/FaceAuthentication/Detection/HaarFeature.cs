@@ -338,14 +338,14 @@ namespace MIRELOR.FaceAuthentication.Detection
                 result /= (W * H);
                 // Region pixel sum from the four corners; a corner above row 0 or left of column 0
                 // stands for an empty sum, as in the feature sums.
-                double regionSummpPixels = (image.integralData[offsetY + regionH - 1, offsetX + regionW - 1] + (offsetY != 0 && offsetX != 0 ? image.integralData[offsetY - 1, offsetX - 1] : 0)) - (offsetY != 0 ? image.integralData[offsetY - 1, offsetX + regionW - 1] : 0) - (offsetX != 0 ? image.integralData[offsetY + regionH - 1, offsetX - 1] : 0);
-                double sumImaregionRegion = regionSummpPixels / (regionW * regionH);
+                double regionSum = (image.integralData[offsetY + regionH - 1, offsetX + regionW - 1] + (offsetY != 0 && offsetX != 0 ? image.integralData[offsetY - 1, offsetX - 1] : 0)) - (offsetY != 0 ? image.integralData[offsetY - 1, offsetX + regionW - 1] : 0) - (offsetX != 0 ? image.integralData[offsetY + regionH - 1, offsetX - 1] : 0);
+                double regionMean = regionSum / (regionW * regionH);
 
                 double regionSumSquared = (image.integralSquareData[offsetY + regionH - 1, offsetX + regionW - 1] + (offsetY != 0 && offsetX != 0 ? image.integralSquareData[offsetY - 1, offsetX - 1] : 0)) - (offsetY != 0 ? image.integralSquareData[offsetY - 1, offsetX + regionW - 1] : 0) - (offsetX != 0 ? image.integralSquareData[offsetY + regionH - 1, offsetX - 1] : 0);
 
                 // The standard deviation is sqrt(E[p²] − E[p]²). It normalises the result against
                 // contrast.
-                double normalizationFactor = Math.Sqrt(regionSumSquared / (regionW * regionH) - sumImaregionRegion * sumImaregionRegion);
+                double normalizationFactor = Math.Sqrt(regionSumSquared / (regionW * regionH) - regionMean * regionMean);
 
                 // A flat region (zero deviation), or a NaN caused by rounding, gives 0 instead of
                 // a division by zero.

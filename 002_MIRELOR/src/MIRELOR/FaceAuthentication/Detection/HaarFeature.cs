@@ -54,7 +54,7 @@ namespace MIRELOR.FaceAuthentication.Detection
         public static HaarFeature LoadFromXml(XElement parentElement)
         {
             XElement featureElement = parentElement.Element("haarFeature");
-            HaarFeature feature = new HaarFeature(
+            return new HaarFeature(
                 (HaarFeatureType)Enum.Parse(typeof(HaarFeatureType), (string)featureElement.Attribute("type"), true),
                 (int)featureElement.Attribute("x"),
                 (int)featureElement.Attribute("y"),
@@ -62,7 +62,6 @@ namespace MIRELOR.FaceAuthentication.Detection
                 (int)featureElement.Attribute("h"),
                 (int)featureElement.Attribute("patternWidth"),
                 (int)featureElement.Attribute("patternHeight"));
-            return feature;
         }
 
         public XElement SaveToXml()
@@ -382,8 +381,7 @@ namespace MIRELOR.FaceAuthentication.Detection
                     {
                         for (int x = 0; x <= (patternWidth - w); ++x)
                         {
-                            HaarFeature feature = new HaarFeature(HaarFeatureType.TwoRectangularVertical, x, y, w, h, patternWidth, patternHeight);
-                            allHaarFeatures.Add(feature);
+                            allHaarFeatures.Add(new HaarFeature(HaarFeatureType.TwoRectangularVertical, x, y, w, h, patternWidth, patternHeight));
                         }
                     }
                 }
@@ -398,8 +396,7 @@ namespace MIRELOR.FaceAuthentication.Detection
                     {
                         for (int x = 0; x <= (patternWidth - w); ++x)
                         {
-                            HaarFeature feature = new HaarFeature(HaarFeatureType.TwoRectangularHorizontal, x, y, w, h, patternWidth, patternHeight);
-                            allHaarFeatures.Add(feature);
+                            allHaarFeatures.Add(new HaarFeature(HaarFeatureType.TwoRectangularHorizontal, x, y, w, h, patternWidth, patternHeight));
                         }
                     }
                 }
@@ -414,8 +411,7 @@ namespace MIRELOR.FaceAuthentication.Detection
                     {
                         for (int x = 0; x <= (patternWidth - w); ++x)
                         {
-                            HaarFeature feature = new HaarFeature(HaarFeatureType.ThreeRectangularVertical, x, y, w, h, patternWidth, patternHeight);
-                            allHaarFeatures.Add(feature);
+                            allHaarFeatures.Add(new HaarFeature(HaarFeatureType.ThreeRectangularVertical, x, y, w, h, patternWidth, patternHeight));
                         }
                     }
                 }
@@ -430,8 +426,7 @@ namespace MIRELOR.FaceAuthentication.Detection
                     {
                         for (int x = 0; x <= (patternWidth - w); ++x)
                         {
-                            HaarFeature feature = new HaarFeature(HaarFeatureType.ThreeRectangularHorizontal, x, y, w, h, patternWidth, patternHeight);
-                            allHaarFeatures.Add(feature);
+                            allHaarFeatures.Add(new HaarFeature(HaarFeatureType.ThreeRectangularHorizontal, x, y, w, h, patternWidth, patternHeight));
                         }
                     }
                 }
@@ -446,8 +441,7 @@ namespace MIRELOR.FaceAuthentication.Detection
                     {
                         for (int x = 0; x <= (patternWidth - w); ++x)
                         {
-                            HaarFeature feature = new HaarFeature(HaarFeatureType.FourRectangular, x, y, w, h, patternWidth, patternHeight);
-                            allHaarFeatures.Add(feature);
+                            allHaarFeatures.Add(new HaarFeature(HaarFeatureType.FourRectangular, x, y, w, h, patternWidth, patternHeight));
                         }
                     }
                 }

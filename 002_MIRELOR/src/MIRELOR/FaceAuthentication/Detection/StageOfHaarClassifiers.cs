@@ -114,9 +114,7 @@ namespace MIRELOR.FaceAuthentication.Detection
 
         public double DetectObject(ImageRegion image)
         {
-            double stageVal = DetectObject(image.image, image.x, image.y, image.w, image.h);
-
-            return stageVal;
+            return DetectObject(image.image, image.x, image.y, image.w, image.h);
         }
 
         /// <summary>

@@ -13,7 +13,8 @@ using Xunit;
 namespace SeldaLix.Tests
 {
     /// <summary>
-    /// The drawn face of ../shared/PLAN.md on a 640x480 grey image, and what the tests do with it.
+    /// A drawn face on a 640x480 grey image (a bright square with two dark eyes and a dark mouth),
+    /// and what the tests do with it.
     /// </summary>
     static class Drawing
     {

@@ -18,11 +18,9 @@ namespace System.Windows
 
         public Application()
         {
-            Current = this;
             Threading.Dispatcher.Current = new Threading.Dispatcher();
         }
 
-        public static Application Current { get; private set; }
         public UIElement RootVisual { get; set; }
         public event StartupEventHandler Startup;
 
